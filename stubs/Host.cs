@@ -92,7 +92,7 @@ namespace HostStandIn
                 case "numtables":
                     return Tables.Count.ToString();
                 case "tableinfo":
-                    return TableInfo(TableAt(args[0]), args.Length > 1 ? args[1] : "");
+                    return TableInfo(At(Tables, args[0], "table"), args.Length > 1 ? args[1] : "");
                 case "tempfilename$":
                     return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".tmp");
                 case "getcurrentworkspacepath$":
@@ -153,11 +153,6 @@ namespace HostStandIn
         private static string Flag(bool value)
         {
             return value ? "T" : "F";
-        }
-
-        private Table TableAt(string position)
-        {
-            return At(Tables, position, "table");
         }
 
         private Table TableNamed(string alias)
