@@ -160,9 +160,9 @@ namespace MapInfo.MiPro.Samples.AdvancedPackTableAddIn
         {
             try
             {
-                var addTablesToMapTableCmd = new AdvancedPackTableCommand(MapInfoApplication);
-                if (addTablesToMapTableCmd.CanExecute(null))
-                    addTablesToMapTableCmd.Execute(null);
+                var advancedPackTableCommand = new AdvancedPackTableCommand(MapInfoApplication);
+                if (advancedPackTableCommand.CanExecute(null))
+                    advancedPackTableCommand.Execute(null);
             }
             catch (Exception ex)
             {
