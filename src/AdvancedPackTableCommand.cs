@@ -204,7 +204,7 @@ namespace MapInfo.MiPro.Samples.AdvancedPackTableAddIn
             // MapBasic table positions run from 1 to NumTables() inclusive.
             for (int tableCount = 1; tableCount <= numberOfOpenTables; tableCount++)
             {
-                if (IsTableNativeAndNotInUse(tableCount))
+                if (IsTableNativeAndNotReadOnly(tableCount))
                 {
                     validTableFound = true;
                     break;
@@ -288,7 +288,7 @@ namespace MapInfo.MiPro.Samples.AdvancedPackTableAddIn
         /// A table qualifies only when attribute 3 is 1 and attribute 46 is "F". Convert.ToInt16
         /// throws if attribute 3 is not numeric.
         /// </summary>
-        private bool IsTableNativeAndNotInUse(int index)
+        private bool IsTableNativeAndNotReadOnly(int index)
         {
             //if valid table
             string commandString = $"TableInfo({index}, 3)";
@@ -319,7 +319,7 @@ namespace MapInfo.MiPro.Samples.AdvancedPackTableAddIn
 
             for (int i = 1; i <= numberOfOpenTables; i++)
             {
-                if (IsTableNativeAndNotInUse(i))
+                if (IsTableNativeAndNotReadOnly(i))
                 {
                     string commandString = $"TableInfo({i}, 1)";
                     string tableAlias = _application.EvalMapBasicCommand(commandString);
