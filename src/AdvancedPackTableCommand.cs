@@ -131,12 +131,12 @@ namespace MapInfo.MiPro.Samples.AdvancedPackTableAddIn
                 // Read the window id's to an array list on getting the total numof windows
                 var listofOpenWindowIds = new List<int>(numOfOpenWindows);
 
-                // Iterating from 1 to onwards for getting the window index through the windowid api
+                // Iterating from 1 to onwards for getting the window id through the windowid api
                 for (var i = 1; i <= numOfOpenWindows; i++)
                 {
-                    var windowIndex = Convert.ToInt32(_application.EvalMapBasicCommand($"WindowId({i})"));
+                    var windowId = Convert.ToInt32(_application.EvalMapBasicCommand($"WindowId({i})"));
 
-                    listofOpenWindowIds.Add(windowIndex);
+                    listofOpenWindowIds.Add(windowId);
                 }
 
                 foreach (var windowId in listofOpenWindowIds)
@@ -166,13 +166,13 @@ namespace MapInfo.MiPro.Samples.AdvancedPackTableAddIn
         {
             // An empty result means no temporary name was obtained, and the command stops before
             // anything is saved or packed.
-            string textFileFullPath = _application.EvalMapBasicCommand("TempFileName$(\"\")");
-            if (string.IsNullOrEmpty(textFileFullPath))
+            string temporaryFileFullPath = _application.EvalMapBasicCommand("TempFileName$(\"\")");
+            if (string.IsNullOrEmpty(temporaryFileFullPath))
                 return false;
 
             bool result = true;
             // exchanging the partial name of the workspace path with the .wor file
-            workspaceTemporaryPath = Path.ChangeExtension(textFileFullPath, "wor");
+            workspaceTemporaryPath = Path.ChangeExtension(temporaryFileFullPath, "wor");
             // Read before the save, because saving under the temporary name changes the workspace
             // path. PostPackOperations sets it back.
             oldWorkspaceFilePath = _application.EvalMapBasicCommand("GetCurrentWorkspacePath$()");
@@ -202,9 +202,9 @@ namespace MapInfo.MiPro.Samples.AdvancedPackTableAddIn
             int numberOfOpenTables = Convert.ToInt32(_application.EvalMapBasicCommand("NumTables()"));
 
             // MapBasic table positions run from 1 to NumTables() inclusive.
-            for (int tableCount = 1; tableCount <= numberOfOpenTables; tableCount++)
+            for (int tableIndex = 1; tableIndex <= numberOfOpenTables; tableIndex++)
             {
-                if (IsTableNativeAndNotReadOnly(tableCount))
+                if (IsTableNativeAndNotReadOnly(tableIndex))
                 {
                     validTableFound = true;
                     break;
