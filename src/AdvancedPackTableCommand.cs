@@ -59,11 +59,10 @@ namespace MapInfo.MiPro.Samples.AdvancedPackTableAddIn
         {
             var selectTable = new SelectTable(GetPackTablesNameList(), _application);
 
-            var mainWindowPtr = _application.MainHwnd;
             // The main window is a native handle, so ownership is set through interop. This lets
             // CenterOwner place the dialog over it and keeps the dialog above it.
             var windowInteropHelper = new WindowInteropHelper(selectTable);
-            windowInteropHelper.Owner = mainWindowPtr;
+            windowInteropHelper.Owner = _application.MainHwnd;
 
             bool? userClicked = selectTable.ShowDialog();
 
